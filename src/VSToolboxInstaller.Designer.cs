@@ -411,6 +411,7 @@ namespace ToolboxInstaller
 
         private void WriteToEventLog(string message)
         {
+            System.Diagnostics.EventLog.WriteEntry("VSToolboxInstaller", message, System.Diagnostics.EventLogEntryType.Error);
         }
         #endregion
 
