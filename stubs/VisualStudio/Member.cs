@@ -1,3 +1,4 @@
+// Part of the Visual Studio stand-in (see VisualStudioStandIn.cs): an EnvDTE object in memory.
 namespace VisualStudio
 {
     /// <summary>
