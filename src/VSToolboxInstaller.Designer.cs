@@ -27,6 +27,7 @@ namespace ToolboxInstaller
             var version2010 = "0";
             var vsVersion = "UNDEFINED";
             var vsToolboxConfigure = default(VSToolboxConfigure);
+            var retry = false;
 
             try
             {
@@ -178,11 +179,11 @@ namespace ToolboxInstaller
                                "Detailed info: " + System.Environment.NewLine +
                                "Message: " + exception.Message + System.Environment.NewLine +
                                "Stack trace: " + exception.StackTrace + System.Environment.NewLine;
-                System.Windows.Forms.MessageBox.Show(errorMessage,
+                retry = System.Windows.Forms.MessageBox.Show(errorMessage,
                     "Error",
                     System.Windows.Forms.MessageBoxButtons.RetryCancel,
                     System.Windows.Forms.MessageBoxIcon.Error,
-                    System.Windows.Forms.MessageBoxDefaultButton.Button1);
+                    System.Windows.Forms.MessageBoxDefaultButton.Button1) == System.Windows.Forms.DialogResult.Retry;
 
                 WriteToEventLog(errorMessage);
             }
@@ -210,6 +211,11 @@ namespace ToolboxInstaller
                     vsToolboxConfigure.Uninitialize(@"Software\Microsoft\VisualStudio\10.0\ProjectMRUList");
                 }
             }
+
+            if (retry)
+            {
+                Commit(savedState);
+            }
         }
 
         // Called on Uninstallation
@@ -231,6 +237,7 @@ namespace ToolboxInstaller
             var result = DialogResult.OK;
             var vsToolboxConfigure = default(VSToolboxConfigure);
             var dte = default(EnvDTE.DTE);
+            var retry = false;
 
             // add loop incase uninstallation/installation fails when exception occurs.
             do
@@ -372,11 +379,11 @@ namespace ToolboxInstaller
                                "Detailed info: " + System.Environment.NewLine +
                                "Message: " + exception.Message + System.Environment.NewLine +
                                "Stack trace: " + exception.StackTrace + System.Environment.NewLine;
-                MessageBox.Show(errorMessage,
+                retry = MessageBox.Show(errorMessage,
                     "Error",
                     MessageBoxButtons.RetryCancel,
                     MessageBoxIcon.Error,
-                    MessageBoxDefaultButton.Button1);
+                    MessageBoxDefaultButton.Button1) == DialogResult.Retry;
                 WriteToEventLog(errorMessage);
             }
             finally
@@ -402,6 +409,11 @@ namespace ToolboxInstaller
                 {
                     vsToolboxConfigure.Uninitialize(@"Software\Microsoft\VisualStudio\10.0\ProjectMRUList");
                 }
+            }
+
+            if (retry)
+            {
+                Uninstall(savedState);
             }
         }
 
