@@ -22,7 +22,7 @@ namespace ToolboxInstaller
             var dte = default(EnvDTE.DTE);
 
             var errorMessage = string.Empty;
-            var version = "0";
+            var version2005 = "0";
             var version2008 = "0";
             var version2010 = "0";
             var vsVersion = "UNDEFINED";
@@ -36,7 +36,7 @@ namespace ToolboxInstaller
                 // Get Params
                 var tabname = Context.Parameters["ComponentTabName"];
                 var dllfilename = Context.Parameters["ComponentLocation"];
-                version = Context.Parameters["VS2005"];
+                version2005 = Context.Parameters["VS2005"];
                 version2008 = Context.Parameters["VS2008"];
                 version2010 = Context.Parameters["VS2010"];
 
@@ -63,7 +63,7 @@ namespace ToolboxInstaller
 
                     try
                     {
-                        if (version == "1")
+                        if (version2005 == "1")
                         {
                             vsVersion = "2005";
                             dte =
@@ -157,7 +157,7 @@ namespace ToolboxInstaller
                 }
 
                 vsToolboxConfigure = new VSToolboxConfigure();
-                if (version == "1")
+                if (version2005 == "1")
                 {
                     vsToolboxConfigure.Initialize(@"Software\Microsoft\VisualStudio\8.0\ProjectMRUList");
                 }
@@ -198,7 +198,7 @@ namespace ToolboxInstaller
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
 
-                if (version == "1" && vsToolboxConfigure != null)
+                if (version2005 == "1" && vsToolboxConfigure != null)
                 {
                     vsToolboxConfigure.Uninitialize(@"Software\Microsoft\VisualStudio\8.0\ProjectMRUList");
                 }
@@ -225,7 +225,7 @@ namespace ToolboxInstaller
             var settings = ToolboxInstaller.Properties.Settings.Default;
 
             var tabname = Context.Parameters["ComponentTabName"];
-            var version = Context.Parameters["VS2005"];
+            var version2005 = Context.Parameters["VS2005"];
             var version2008 = Context.Parameters["VS2008"];
             var version2010 = Context.Parameters["VS2010"];
             var dllfilename = Context.Parameters["ComponentLocation"];
@@ -260,7 +260,7 @@ namespace ToolboxInstaller
                 dte = null;
                 try
                 {
-                    if (version == "1")
+                    if (version2005 == "1")
                     {
                         vsVersion = "2005";
                         dte =
@@ -357,7 +357,7 @@ namespace ToolboxInstaller
             }
             try
             {
-                if (version == "1" && vsToolboxConfigure != null)
+                if (version2005 == "1" && vsToolboxConfigure != null)
                 {
                     vsToolboxConfigure.Initialize(@"Software\Microsoft\VisualStudio\8.0\ProjectMRUList");
                 }
@@ -397,7 +397,7 @@ namespace ToolboxInstaller
                 System.GC.Collect();
                 System.GC.WaitForPendingFinalizers();
 
-                if (version == "1" && vsToolboxConfigure != null)
+                if (version2005 == "1" && vsToolboxConfigure != null)
                 {
                     vsToolboxConfigure.Uninitialize(@"Software\Microsoft\VisualStudio\8.0\ProjectMRUList");
                 }
